@@ -182,6 +182,7 @@ namespace TinyTrax {
                 LoadV01000000(r, version);
             else
                 LoadCurrent(r, version);
+            m_CursorPosition.Y = Math.Min(m_CursorPosition.Y, m_LastSequenceEntry);
         }
 
         private void LoadCurrent(BinaryReader r, uint version) {

@@ -94,14 +94,14 @@ namespace TinyTrax {
 
                 String text;
                 // Note 0 means empty. Note n is semitone n - 1, so note 38 gives index 37, which
-                // is "C#" with octave digit '4'.
+                // is "C#" with octave digit '3'.
                 if (nd.m_Note == 0) {
                     text = "---";
                 } else {
                     int note_index = nd.m_Note - 1;
                     int level = note_index / 12;
                     text = note_names[note_index % 12];
-                    text += (char)((byte)'1' + (byte)level);
+                    text += (char)((byte)'0' + (byte)level);
                 }
 
                 // The '!' marker is latched on by any row that sets an envelope, and each hold

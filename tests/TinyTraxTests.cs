@@ -1,4 +1,5 @@
 namespace TinyTrax {
+    using System.Drawing;
     using System.IO;
     using System.Windows.Forms;
     using Xunit;
@@ -55,6 +56,16 @@ namespace TinyTrax {
             Assert.Equal(49, row.m_Note);
             Press(window, Keys.Y);
             Assert.Equal(118, row.m_Note);
+            // The tenth octave is drawn as the digit 9.
+            using (Bitmap shown = new Bitmap(640, 480), expected = new Bitmap(640, 480)) {
+                using (Graphics gx = Graphics.FromImage(shown))
+                    window.m_TrackList.Render(gx, window.m_SequenceList.CurrentEntry(), false);
+                using (Graphics gx = Graphics.FromImage(expected))
+                    TinyTrax.m_TrackTextFont.RenderString("A-9", 82, 126, gx);
+                for (int x = 82; x < 106; ++x)
+                    for (int y = 126; y < 137; ++y)
+                        Assert.Equal(expected.GetPixel(x, y), shown.GetPixel(x, y));
+            }
             Press(window, Keys.Back);
             Assert.Equal(0, row.m_Note);
         }
@@ -88,10 +99,12 @@ namespace TinyTrax {
                 Keys.Tab, Keys.Q, Keys.Return, Keys.Space, Keys.Right, Keys.D4, Keys.Right, Keys.F);
             string path = Path.GetTempFileName();
             window.SaveSong(path);
-            TinyTrax opened = new TinyTrax();
+            // The cursor sits below the opened song's last row and is pulled back to it.
+            TinyTrax opened = Press(new TinyTrax(), Keys.PageDown, Keys.PageDown, Keys.Down, Keys.Down);
             opened.OpenSong(path);
             File.Delete(path);
             Assert.Equal(1, opened.m_SequenceList.m_LastSequenceEntry);
+            Assert.Equal(1, opened.m_SequenceList.m_CursorPosition.Y);
             SequenceListEntry row = opened.m_SequenceList.m_SequenceList[1];
             Assert.Equal(0x10, row.m_SequenceTrack[0]);
             Assert.Equal(0x50, row.m_SequenceTranspose[0]);
