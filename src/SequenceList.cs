@@ -48,23 +48,23 @@ namespace TinyTrax {
             switch (e.KeyData) {
             case Keys.Up:
                 if (m_CursorPosition.Y > 0)
-                    m_CursorPosition.Y = (m_CursorPosition.Y - 1);
+                    m_CursorPosition.Y = m_CursorPosition.Y - 1;
                 e.Handled = true;
                 break;
             case Keys.Down:
                 if (m_CursorPosition.Y < m_LastSequenceEntry)
-                    m_CursorPosition.Y = (m_CursorPosition.Y + 1);
+                    m_CursorPosition.Y = m_CursorPosition.Y + 1;
                 e.Handled = true;
                 break;
 
             case Keys.Left:
                 if (m_CursorPosition.X > 0)
-                    m_CursorPosition.X = (m_CursorPosition.X - 1);
+                    m_CursorPosition.X = m_CursorPosition.X - 1;
                 e.Handled = true;
                 break;
             case Keys.Right:
                 if (m_CursorPosition.X < 31)
-                    m_CursorPosition.X = (m_CursorPosition.X + 1);
+                    m_CursorPosition.X = m_CursorPosition.X + 1;
                 e.Handled = true;
                 break;
 

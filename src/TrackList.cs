@@ -101,7 +101,7 @@ namespace TinyTrax {
                     int note_index = nd.m_Note - 1;
                     int level = note_index / 12;
                     text = note_names[note_index % 12];
-                    text += (char)((byte)'0' + (byte)level);
+                    text += (char)('0' + level);
                 }
 
                 // The '!' marker is latched on by any row that sets an envelope, and each hold
@@ -240,11 +240,11 @@ namespace TinyTrax {
 
                 // -2 marks a clear request, which is kept apart from -1, meaning no note key was
                 // pressed.
-                case Keys.Back: note = - 2; break;
+                case Keys.Back: note = -2; break;
                 }
 
                 if (note != -1) {
-                    if (note == - 2) {
+                    if (note == -2) {
                         track_data.m_TrackEntry[m_CursorPosition.Y].m_Note = 0;
                     } else {
                         // For example base octave 3, upper-row key E: (3 + 1) * 12 + 4 + 1 = 53.
@@ -295,7 +295,7 @@ namespace TinyTrax {
                         case 3:
                         {
                             byte new_data = (byte)(nd.m_CommandData & 0xF0);
-                            new_data += (byte)(number_read);
+                            new_data += (byte)number_read;
                             nd.m_CommandData = new_data;
                         }
                         break;
@@ -303,13 +303,13 @@ namespace TinyTrax {
                     } else {
                         switch (track_cursor_point) {
                         case 1:
-                            nd.m_Waveform = (byte)(number_read);
+                            nd.m_Waveform = (byte)number_read;
                             break;
                         case 2:
-                            nd.m_Envelope = (byte)(number_read);
+                            nd.m_Envelope = (byte)number_read;
                             break;
                         case 3:
-                            nd.m_Volume = (byte)(number_read);
+                            nd.m_Volume = (byte)number_read;
                             break;
                         }
                     }
