@@ -203,16 +203,16 @@ namespace TinyTrax {
                 // Rows are still loaded after the end is found so the reader stays aligned with
                 // the rest of the file.
                 if (m_LastSequenceEntry == 255) {
-                    bool b = true;
+                    bool is_empty_row = true;
 
                     for (int j = 0; j < 8; ++j) {
                         if (m_SequenceList[i].m_SequenceTrack[j] != 0) {
-                            b = false;
+                            is_empty_row = false;
                             break;
                         }
                     }
 
-                    if (b)
+                    if (is_empty_row)
                         m_LastSequenceEntry = i;
                 }
             }
