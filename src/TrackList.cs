@@ -172,8 +172,7 @@ namespace TinyTrax {
                 break;
 
             case Keys.Return:
-                // Changing note_data changes the stored entry only if NoteData is a reference
-                // type.
+                // NoteData is a class, so changing note_data changes the stored entry.
                 NoteData note_data = track_data.m_TrackEntry[m_CursorPosition.Y];
                 note_data.m_Hold = !note_data.m_Hold;
                 break;
@@ -207,8 +206,8 @@ namespace TinyTrax {
                 case Keys.J: note = 10; break;
                 case Keys.M: note = 11; break;
 
-                // The lower row continues one octave up from , and the upper row starts there, so
-                // both reach the same pitches.
+                // The lower row continues one octave up from the comma key, and the upper row
+                // starts there, so both reach the same pitches.
                 case Keys.Oemcomma: octive = 1; note = 0; break;
                 case Keys.L: octive = 1; note = 1; break;
                 case Keys.OemPeriod: octive = 1; note = 2; break;
